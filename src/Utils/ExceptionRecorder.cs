@@ -1,0 +1,30 @@
+using System;
+using Dalnerix.SSO.Client.Exceptions;
+using Common.Logging;
+
+namespace Dalnerix.SSO.Client.Utils
+{
+    internal partial class ExceptionRecorder<GeneralClientExType, UnexpectedClientExType>
+        where GeneralClientExType : ClientException
+        where UnexpectedClientExType : ClientException, new()
+    {
+        private readonly ILog _clientLog;
+
+        public int ErrorCode { get; private set; }
+        public string ErrorMessage { get; private set; }
+
+        public ExceptionRecorder(ILog clientLog)
+        {
+            _clientLog = clientLog;
+        }
+
+        /// <summary>
+        /// The Action form forwards to the Func form and discards the result, so both record
+        /// failures the same way.
+        /// </summary>
+        public void ByPassExceptions(Action a)
+        {
+            ByPassExceptions(() => { a(); return default(object); });
+        }
+    }
+}
