@@ -335,7 +335,8 @@ namespace Dalnerix.SSO.Client
 
         public void KillSessionJSON(string jsonSessionParameters)
         {
-            // If deserialization fails, the recorder's result is passed on to KillSession.
+            // If deserialization fails, the recorder records it and throws, so KillSession is not
+            // reached.
             ISSOSessionParameters param = _exRecorder.ByPassExceptions(() =>
             {
                 AssertInitialized();

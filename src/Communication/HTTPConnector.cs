@@ -32,7 +32,7 @@ namespace Dalnerix.SSO.Client.Communication
             _connectorLog.DebugFormat("REQ [KeepAlive = {0}]", req.KeepAlive);
 
             //method POST or GET
-            req.Method = invocationSignature.Method == HTTPInvocationSignature.Methods.POST ? "POST" : "GET";
+            req.Method = invocationSignature.Method == Method.Post ? "POST" : "GET";
 
             //add content type
             req.ContentType = !string.IsNullOrEmpty(invocationSignature.ContentType)

@@ -26,5 +26,37 @@ namespace Dalnerix.SSO.Client.Utils
         {
             ByPassExceptions(() => { a(); return default(object); });
         }
+
+        /// <summary>
+        /// Runs the function and returns its result. A client exception is recorded and rethrown as
+        /// it is; any other exception is replaced by a new UnexpectedClientExType, which is
+        /// recorded and thrown.
+        /// </summary>
+        public T ByPassExceptions<T>(Func<T> f)
+        {
+            try
+            {
+                return f();
+            }
+            catch (ClientException e)
+            {
+                _clientLog.Error(e);
+                Record(e);
+                throw;
+            }
+            catch (Exception e)
+            {
+                _clientLog.Error(e);
+                UnexpectedClientExType unexpected = new UnexpectedClientExType();
+                Record(unexpected);
+                throw unexpected;
+            }
+        }
+
+        private void Record(ClientException e)
+        {
+            ErrorCode = e.ErrorCode;
+            ErrorMessage = e.Message;
+        }
     }
 }

@@ -1,9 +1,46 @@
 using System;
 using System.Linq;
 using Dalnerix.SSO.Client.Communication.Responses;
+using Dalnerix.SSO.Client.Properties;
 
 namespace Dalnerix.SSO.Client.Exceptions.CSM
 {
+	[Serializable()]
+	public abstract class CSMClientException : ClientException
+	{
+		protected CSMClientException(string message, int errCode) : base(message, errCode)
+		{
+		}
+
+		protected CSMClientException(string message, int errCode, Error error) : base(message, errCode, error)
+		{
+		}
+	}
+
+	[Serializable()]
+	public class SessionExpiredException : CSMClientException
+	{
+		public SessionExpiredException(string message) : base(message, COMErrorCodes.CSMSessionExpiredError)
+		{
+		}
+	}
+
+	[Serializable()]
+	public class CSMUnexpectedErrorException : CSMClientException
+	{
+		/// <summary>
+		/// Public and parameterless, so that ExceptionRecorder can create it for any unexpected
+		/// failure.
+		/// </summary>
+		public CSMUnexpectedErrorException() : base(Resource.CSMExceptionMessage, COMErrorCodes.CSMUnexpectedError)
+		{
+		}
+
+		public CSMUnexpectedErrorException(string message, Error error) : base(message, COMErrorCodes.CSMUnexpectedError, error)
+		{
+		}
+	}
+
 	[Serializable()]
 	public class InvalidAvatarException : CSMClientException
 	{
