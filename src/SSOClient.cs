@@ -78,16 +78,19 @@ namespace Dalnerix.SSO.Client
 
                 try
                 {
-                    // The certificate is kept in the list before validation, so one that fails to
-                    // load stays in the list and later keepers fail on it too.
-                    _clientCerts.Add(new CertDescription(certFile, StringUtils.CreateSecureString(password)));
+                    // The certificate joins the list only after the check, so one that fails to
+                    // load, or is a duplicate, leaves the list as it was.
+                    CertDescription cert = new CertDescription(certFile, StringUtils.CreateSecureString(password));
+                    List<CertDescription> certs = new List<CertDescription>(_clientCerts) { cert };
 
                     // The keeper is built only to test that every stored certificate loads with
                     // its password and is not a duplicate; it is disposed at once.
-                    using (X509CertificateKeeper tmp = new X509CertificateKeeper(_clientCerts))
+                    using (X509CertificateKeeper tmp = new X509CertificateKeeper(certs))
                     {
                         ;
                     }
+
+                    _clientCerts.Add(cert);
                 }
                 catch (System.Security.Cryptography.CryptographicException e)
                 {

@@ -109,6 +109,45 @@ namespace Dalnerix.SSO.Client.Tests
             validator.Validate(new RestResponse { StatusCode = HttpStatusCode.NotModified });
         }
 
+        /// <summary>
+        /// Status 0 starts no listener, so nothing answers.
+        /// </summary>
+        [Theory]
+        [InlineData(200, 0, null)]
+        [InlineData(200, 1, typeof(UnauthorizedOperationException))]
+        [InlineData(200, 2, typeof(UnauthorizedOperationException))]
+        [InlineData(200, 12, typeof(InvalidCredentialsException))]
+        [InlineData(200, 13, typeof(InvalidCredentialsException))]
+        [InlineData(200, 17, typeof(AccountTemporaryBlockedException))]
+        [InlineData(200, 99, typeof(SSOUnexpectedErrorException))]
+        [InlineData(200, -1, typeof(ArgumentException))]
+        [InlineData(401, 17, typeof(SSOUnexpectedErrorException))]
+        [InlineData(0, 0, typeof(ConnectionException))]
+        public void RequestSSOMapsCodesToExceptions(int status, int code, Type expected)
+        {
+            string url = "http://127.0.0.1:" + ServerFixture.FreePort() + "/";
+            string body = code < 0 ? string.Empty : "{\"code\":" + code + ",\"message\":\"m\",\"params\":{\"rid\":\"r\"}}";
+            using (HttpListener listener = new HttpListener())
+            {
+                listener.Prefixes.Add(url);
+                if (status != 0)
+                {
+                    listener.Start();
+                    listener.BeginGetContext(r =>
+                    {
+                        HttpListenerResponse response = listener.EndGetContext(r).Response;
+                        byte[] bytes = Encoding.UTF8.GetBytes(body);
+                        response.StatusCode = status;
+                        response.OutputStream.Write(bytes, 0, bytes.Length);
+                        response.Close();
+                    }, null);
+                }
+
+                Exception e = Record.Exception(() => HTTPConnector.RequestSSO(new HTTPInvocationSignature(Communication.Method.Post, new Uri(url + "login"), new HTTPParameter("rid", "r"))));
+                Assert.Equal(expected, e == null ? null : e.GetType());
+            }
+        }
+
         [Fact]
         public void HTTPParameterEncodesStringAndByteValues()
         {
