@@ -23,6 +23,7 @@ namespace Dalnerix.SSO.Example
 
             string email = args[0];
             char[] password = args[1].ToCharArray();
+            byte[] image = File.ReadAllBytes(args[2]);
             SSOClient sso = new SSOClient();
             CSMClient csm = new CSMClient();
 
@@ -45,7 +46,7 @@ namespace Dalnerix.SSO.Example
                 IProfile profile = csm.GetProfile(session, rid);
                 Console.WriteLine("GetProfile: {0}, {1}, {2}, {3}", profile.User.NameAndSurname, profile.User.Email, profile.User.Phone, profile.Group.Company);
 
-                csm.SetAvatar(session, rid, File.ReadAllBytes(args[2]));
+                csm.SetAvatar(session, rid, image);
                 Console.WriteLine("SetAvatar: OK");
                 IAvatar avatar = csm.GetAvatar(session, 64);
                 Console.WriteLine("GetAvatar: {0} bytes, {1:u}", avatar.Data.Length, avatar.LastModified.ToUniversalTime());
