@@ -68,8 +68,9 @@ namespace Dalnerix.SSO.Client.Communication
                 .AddQueryParameter("rid", rid)
                 .AddHeader("Content-Type", "multipart/form-data");
             restRequest.AlwaysMultipartFormData = true;
-            // The file is always named avatar.jpeg, whatever image format the bytes are in.
-            restRequest.AddFile("file", avatar, "avatar.jpeg", "multipart/form-data");
+            // The file is always named avatar.jpeg and labelled image/jpeg, whatever image format
+            // the bytes are in.
+            restRequest.AddFile("file", avatar, "avatar.jpeg", "image/jpeg");
             return restRequest;
         }
 

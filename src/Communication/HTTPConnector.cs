@@ -16,9 +16,10 @@ namespace Dalnerix.SSO.Client.Communication
         /// <summary>
         /// Sends one request and returns status, Location header and body as UTF-8 text. Connection
         /// failures are logged and rethrown as library exceptions, so callers never see a
-        /// WebException.
+        /// WebException. With readErrorResponse an HTTP error status that came with a response is
+        /// returned like any other, so that the caller can read its body.
         /// </summary>
-        public static HTTPResponse RequestHTTP(HTTPInvocationSignature invocationSignature, X509Certificate2Collection certCollection = null)
+        public static HTTPResponse RequestHTTP(HTTPInvocationSignature invocationSignature, X509Certificate2Collection certCollection = null, bool readErrorResponse = false)
         {
             _connectorLog.DebugFormat("REQ [Method = {0}, Address = {1}]", invocationSignature.Method, invocationSignature.GetInvocationAddress());
 
@@ -60,12 +61,11 @@ namespace Dalnerix.SSO.Client.Communication
 
             //convert parameter to bytes
             byte[] data;
-            // A content type containing "json" sends the JSON body as ASCII bytes, so any
-            // non-ASCII character in it is replaced. All other types send the prepared form body
-            // as it is.
+            // A content type containing "json" sends the JSON body as UTF-8 bytes. All other
+            // types send the prepared form body as it is.
             if (req.ContentType.Contains("json")) {
                 var jsonBody = invocationSignature.GetJsonBody();
-                data = Encoding.ASCII.GetBytes(jsonBody);
+                data = Encoding.UTF8.GetBytes(jsonBody);
             } else {
                 data = invocationSignature.GetBody();
             }
@@ -88,7 +88,19 @@ namespace Dalnerix.SSO.Client.Communication
                 }
 
                 //get response
-                using (var resp = (HttpWebResponse)req.GetResponse())
+                HttpWebResponse response;
+                try
+                {
+                    response = (HttpWebResponse)req.GetResponse();
+                }
+                catch (WebException e)
+                {
+                    if (!readErrorResponse || e.Status != WebExceptionStatus.ProtocolError || e.Response == null)
+                        throw;
+                    response = (HttpWebResponse)e.Response;
+                }
+
+                using (var resp = response)
                 {
                   HttpStatusCode responseCode = resp.StatusCode;
                   string responseRedirectUrl = resp.Headers["Location"];
@@ -143,8 +155,8 @@ namespace Dalnerix.SSO.Client.Communication
             catch (WebException e)
             {
                 // A TLS failure maps to UnauthorizedOperationException. An error that came with a
-                // server response maps to SSOUnexpectedErrorException. Anything else becomes a
-                // ConnectionException carrying the WebException status.
+                // server response, and is not read as one, maps to SSOUnexpectedErrorException.
+                // Anything else becomes a ConnectionException carrying the WebException status.
                 _connectorLog.Error("HTTP Error while executing query", e);
                 if (e.Status == WebExceptionStatus.SecureChannelFailure)
                     throw new UnauthorizedOperationException();
@@ -175,8 +187,8 @@ namespace Dalnerix.SSO.Client.Communication
         public static SSOResponse RequestSSO(HTTPInvocationSignature invocationSignature, X509Certificate2Collection cert = null)
         {
             // The body must be JSON with a "code" field; SSOResponse throws when the body is
-            // empty.
-            HTTPResponse resp = RequestHTTP(invocationSignature, cert);
+            // empty. An HTTP error status is read too, so that its code is mapped below.
+            HTTPResponse resp = RequestHTTP(invocationSignature, cert, true);
             var result = new SSOResponse(resp.ResponseCode, resp.RedirectUrl, resp.Body);
             // Code 0 is the only success. Codes 1 and 2, or HTTP 401 with any other code, mean
             // unauthorized; 17 means blocked, and 12 or 13 mean bad credentials. The 401 check

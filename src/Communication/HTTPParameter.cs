@@ -1,6 +1,7 @@
 using System.IO;
 using System.Text;
 using System.Web;
+using Newtonsoft.Json;
 
 namespace Dalnerix.SSO.Client.Communication
 {
@@ -103,9 +104,9 @@ namespace Dalnerix.SSO.Client.Communication
 
 		public string ToJson()
 		{
-			// The value is written without JSON escaping, so a quote or backslash in it produces
-			// invalid JSON; a byte-only parameter writes an empty value.
-			return string.Format("\"{0}\":\"{1}\"", _name, _stringValue);
+			// Name and value are written as escaped JSON strings; a byte-only parameter writes its
+			// bytes decoded with the encoding.
+			return JsonConvert.ToString(_name) + ":" + JsonConvert.ToString(_stringValue ?? _encoding.GetString(_byteValue));
 		}
 	}
 }

@@ -17,6 +17,6 @@ namespace Dalnerix.SSO.Client.Utils
             ref int sidSize,
             StringBuilder domainName,
             ref int domainNameSize,
-            ref System.Int16 sidUse);
+            ref int sidUse);
     }
 }

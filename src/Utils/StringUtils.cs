@@ -14,9 +14,8 @@ namespace Dalnerix.SSO.Client.Utils
 
         public static string ByteArrayToString(byte[] buffer)
         {
-            // Each byte is written without zero padding, so 0x0A and 0xA0 both take up text the
-            // same way and the output length varies.
-            return buffer.Select(b => string.Format("{0:x}", b)).Aggregate(new StringBuilder(), (builder, current) => builder.Append(current)).ToString();
+            // Each byte is written as two digits, so the text is twice the buffer length.
+            return buffer.Select(b => string.Format("{0:x2}", b)).Aggregate(new StringBuilder(), (builder, current) => builder.Append(current)).ToString();
         }
 
         public static SecureString CreateSecureString(char[] buffeer)

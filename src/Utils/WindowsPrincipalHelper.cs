@@ -51,7 +51,7 @@ namespace Dalnerix.SSO.Client.Utils
             try
             {
                 string strDomainName;
-                short accountType;
+                int accountType;
 
                 // Passing the machine name as the account name returns the SID of the machine
                 // account itself.
@@ -125,7 +125,7 @@ namespace Dalnerix.SSO.Client.Utils
         /// <param name="accountSid">Output var that receive SID on an account, i.e. S-1-5-21-3359371323-1890732337-1304664493-500</param>
         /// <param name="strDomainName">Output var that receive the account domain name</param>
         /// <param name="accountType">Whether account type</param>
-        private static void LookupAccountName(string strServer, string strAccountName, out string accountSid, out string strDomainName, out short accountType)
+        private static void LookupAccountName(string strServer, string strAccountName, out string accountSid, out string strDomainName, out int accountType)
         {
             const int DOMAIN_SIZE = 256;
 

@@ -110,7 +110,7 @@ namespace Dalnerix.SSO.Client.Tests
         }
 
         /// <summary>
-        /// Status 0 starts no listener, so nothing answers.
+        /// Status 0 starts no listener, so nothing answers. Only code 0 comes with params.
         /// </summary>
         [Theory]
         [InlineData(200, 0, null)]
@@ -121,12 +121,13 @@ namespace Dalnerix.SSO.Client.Tests
         [InlineData(200, 17, typeof(AccountTemporaryBlockedException))]
         [InlineData(200, 99, typeof(SSOUnexpectedErrorException))]
         [InlineData(200, -1, typeof(ArgumentException))]
-        [InlineData(401, 17, typeof(SSOUnexpectedErrorException))]
+        [InlineData(401, 17, typeof(UnauthorizedOperationException))]
+        [InlineData(400, 12, typeof(InvalidCredentialsException))]
         [InlineData(0, 0, typeof(ConnectionException))]
         public void RequestSSOMapsCodesToExceptions(int status, int code, Type expected)
         {
             string url = "http://127.0.0.1:" + ServerFixture.FreePort() + "/";
-            string body = code < 0 ? string.Empty : "{\"code\":" + code + ",\"message\":\"m\",\"params\":{\"rid\":\"r\"}}";
+            string body = code < 0 ? string.Empty : "{\"code\":" + code + ",\"message\":\"m\"" + (code == 0 ? ",\"params\":{\"rid\":\"r\"}}" : "}");
             using (HttpListener listener = new HttpListener())
             {
                 listener.Prefixes.Add(url);
@@ -156,6 +157,13 @@ namespace Dalnerix.SSO.Client.Tests
             Assert.Equal("password=%c5%bc%26x", Encoding.UTF8.GetString(new HTTPParameter("password", Encoding.UTF8.GetBytes("ż&x"), true).ToByteArray()));
             Assert.Equal("password=ż&x", new HTTPParameter("password", Encoding.UTF8.GetBytes("ż&x")).ToString());
             Assert.Equal("\"rid\":\"r1\"", new HTTPParameter("rid", "r1").ToJson());
+            Assert.Equal("\"password\":\"ż\"", new HTTPParameter("password", Encoding.UTF8.GetBytes("ż")).ToJson());
+        }
+
+        [Fact]
+        public void ByteArrayToStringWritesTwoDigitsAByte()
+        {
+            Assert.Equal("0aa0ff", StringUtils.ByteArrayToString(new byte[] { 0x0A, 0xA0, 0xFF }));
         }
     }
 }

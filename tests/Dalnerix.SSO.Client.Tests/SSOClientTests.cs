@@ -176,6 +176,11 @@ namespace Dalnerix.SSO.Client.Tests
             Assert.Equal(session.Tgt, attached.Tgt);
             Assert.Equal("rid-1", attached.Rid);
 
+            // The rid reaches the server intact, so the CSM service accepts it with the session.
+            const string rid = "rid-\"ż\\";
+            _client.AttachRidToSession(session, rid);
+            Assert.Equal(Email, new CSMClient(false).GetProfile(session, rid).User.Email);
+
             _client.KillSession(session);
             Assert.Throws<SSOUnexpectedErrorException>(() => _client.AttachRidToSession(session, "rid-2"));
         }

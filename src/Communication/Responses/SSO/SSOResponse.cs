@@ -41,8 +41,8 @@ namespace Dalnerix.SSO.Client.Communication.Responses.SSO
             Code = result.Value<int>("code");
             Message = result.Value<string>("message");
 
-            // A body with no "params" object leaves this null, and the loop below then throws.
-            var parameters = result.Value< JObject >("params");
+            // A body with no "params" object, such as a plain error reply, gives no parameters.
+            var parameters = result.Value< JObject >("params") ?? new JObject();
 
             Parameters = new Dictionary<string, string>();
             foreach (var obj in parameters.Children())
