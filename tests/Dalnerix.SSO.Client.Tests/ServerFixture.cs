@@ -19,13 +19,11 @@ namespace Dalnerix.SSO.Client.Tests
 
         public ServerFixture()
         {
-            Url = "http://127.0.0.1:" + FreePort() + "/";
-            Server = new SSOServer(Url, Path.Combine("Data", "users.txt"));
+            string url = "http://127.0.0.1:" + FreePort() + "/";
+            Server = new SSOServer(url, Path.Combine("Data", "users.txt"));
             Server.Start();
-            Environment.SetEnvironmentVariable("DALNERIX_SSO_URL", Url);
+            Environment.SetEnvironmentVariable("DALNERIX_SSO_URL", url);
         }
-
-        public string Url { get; private set; }
 
         public SSOServer Server { get; private set; }
 
