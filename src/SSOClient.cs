@@ -29,13 +29,13 @@ namespace Dalnerix.SSO.Client
         private static ILog _clientLog = LogManager.GetLogger(typeof (SSOClient));
 
         private bool _isInitialized;
-        private string _langugage = "pl";
+        private string _language = "pl";
         private readonly List<CertDescription> _clientCerts = new List<CertDescription>();
         private SSOAddresses _addresses;
 
         private ExceptionRecorder<SSOClientException, SSOUnexpectedErrorException> _exRecorder;
         private AutoLogonTokenFactory _tokenFactory;
-        private IRestExecutor _restExector;
+        private IRestExecutor _restExecutor;
         private SSORequestsFactory _requestsFactory;
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Dalnerix.SSO.Client
             {
                 _clientLog.InfoFormat("SetLanguage [ lang = {0} ]", lang);
 
-                _langugage = lang;
+                _language = lang;
             });
         }
 
@@ -159,7 +159,7 @@ namespace Dalnerix.SSO.Client
                     HTTPInvocationSignature requestSignature = new HTTPInvocationSignature(
                                                                                 Method.Post,
                                                                                 new Uri(_addresses.SecuredBase, "secured/get-rid"),
-                                                                                new HTTPParameter("lang", _langugage, false));
+                                                                                new HTTPParameter("lang", _language, false));
 
                     SSOResponse response = HTTPConnector.RequestSSO(requestSignature, keeper.CertCollection);
                     // A response without rid is reported as an unexpected error instead of
@@ -250,7 +250,7 @@ namespace Dalnerix.SSO.Client
                 AutoLogonToken token = _tokenFactory.CreateAutoLogonToken(autoLogonToken);
 
                 IRestRequest request = _requestsFactory.CreateGetPreLoginAltRequest(initValue, token.Alt, WindowsPrincipalHelper.MachineSid);
-                AutoLogonToken newToken = _restExector.Execute<AutoLogonToken>(request);
+                AutoLogonToken newToken = _restExecutor.Execute<AutoLogonToken>(request);
 
                 return _tokenFactory.CreateAutoLogonToken(newToken.Alt, token.Credentials, token.Salt).PackedValue;
             });
@@ -264,8 +264,8 @@ namespace Dalnerix.SSO.Client
 
         public IAuthResult AuthenticateFromToken(string oldAutoLogonToken, string autoLoginToken)
         {
-            string initvalue = InitAuthentication();
-            return AuthenticateFromTokenEx(initvalue, oldAutoLogonToken, autoLoginToken);
+            string initValue = InitAuthentication();
+            return AuthenticateFromTokenEx(initValue, oldAutoLogonToken, autoLoginToken);
         }
 
         public string AuthenticateFromTokenJSON(string oldAutologonToken, string autoLoginToken)
@@ -293,7 +293,7 @@ namespace Dalnerix.SSO.Client
                 AutoLogonToken newToken = _tokenFactory.CreateAutoLogonToken(autologonToken);
 
                 IRestRequest request = _requestsFactory.CreateGetLoginAltRequest(oldToken, newToken, initValue, WindowsPrincipalHelper.MachineSid, "DESKTOP");
-                SSOSession response = _restExector.Execute<SSOSession>(request);
+                SSOSession response = _restExecutor.Execute<SSOSession>(request);
 
                 // Repacks the new token's alt, credentials and salt rather than returning the
                 // given string.
@@ -480,7 +480,7 @@ namespace Dalnerix.SSO.Client
 
                 _clientLog.InfoFormat("[RemoteAddress = {0}]", _addresses.Base);
 
-                _restExector = new RestExecutor<SSOResponseValidator>(_addresses.PublicAuthBase);
+                _restExecutor = new RestExecutor<SSOResponseValidator>(_addresses.PublicAuthBase);
                 _requestsFactory = new SSORequestsFactory();
 
                 // The check comes after the addresses and executors are replaced, so a second call

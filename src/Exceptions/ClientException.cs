@@ -38,7 +38,7 @@ namespace Dalnerix.SSO.Client.Exceptions
 		/// This overload takes no error code, so the HRESULT is whatever COMException assigns by
 		/// default.
 		/// </summary>
-		protected ClientException(string message, Exception innnerException) : base(message, innnerException)
+		protected ClientException(string message, Exception innerException) : base(message, innerException)
 		{
 		}
 

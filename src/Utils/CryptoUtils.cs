@@ -60,8 +60,8 @@ namespace Dalnerix.SSO.Client.Utils
 
                 SymmetricAlgorithm algorithm = SymmetricAlgorithm.Create();
 
-                ICryptoTransform transformB = algorithm.CreateEncryptor();
-                encrypted = transformB.TransformFinalBlock(bufToEncrypt, 0, bufToEncrypt.Length);
+                ICryptoTransform transform = algorithm.CreateEncryptor();
+                encrypted = transform.TransformFinalBlock(bufToEncrypt, 0, bufToEncrypt.Length);
 
                 byte[] rgbKey = new RSAPKCS1KeyExchangeFormatter(rsa).CreateKeyExchange(algorithm.Key);
                 byte[] iv = algorithm.IV;
@@ -99,8 +99,8 @@ namespace Dalnerix.SSO.Client.Utils
 
                 SymmetricAlgorithm algorithm = SymmetricAlgorithm.Create();
 
-                RSAPKCS1KeyExchangeDeformatter rsaDecrypted = new RSAPKCS1KeyExchangeDeformatter(rsa);
-                key = rsaDecrypted.DecryptKeyExchange(encData);
+                RSAPKCS1KeyExchangeDeformatter deformatter = new RSAPKCS1KeyExchangeDeformatter(rsa);
+                key = deformatter.DecryptKeyExchange(encData);
 
                 // The IV length comes from the default algorithm, so both sides must resolve to
                 // the same algorithm.

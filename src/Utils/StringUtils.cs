@@ -18,11 +18,11 @@ namespace Dalnerix.SSO.Client.Utils
             return buffer.Select(b => string.Format("{0:x2}", b)).Aggregate(new StringBuilder(), (builder, current) => builder.Append(current)).ToString();
         }
 
-        public static SecureString CreateSecureString(char[] buffeer)
+        public static SecureString CreateSecureString(char[] buffer)
         {
             SecureString result = new SecureString();
 
-            foreach (char c in buffeer)
+            foreach (char c in buffer)
             {
                 result.AppendChar(c);
             }

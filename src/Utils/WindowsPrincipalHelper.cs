@@ -19,13 +19,13 @@ namespace Dalnerix.SSO.Client.Utils
         private static readonly ILog _helperLog;
 
         /// <summary>
-        /// The logger is assigned first because RetrieverMachineSid logs through it while the
+        /// The logger is assigned first because RetrieveMachineSid logs through it while the
         /// static constructor is still running.
         /// </summary>
         static WindowsPrincipalHelper()
         {
             _helperLog = LogManager.GetLogger(typeof(WindowsPrincipalHelper));
-            _machineSid = RetrieverMachineSid();
+            _machineSid = RetrieveMachineSid();
         }
 
         /// <summary>
@@ -42,11 +42,11 @@ namespace Dalnerix.SSO.Client.Utils
         /// <summary>
         /// Obtains the machine SID, trying several methods in turn
         /// </summary>
-        private static string RetrieverMachineSid()
+        private static string RetrieveMachineSid()
         {
             // Starts empty so each fallback below can test whether an earlier step produced a SID;
             // if all three fail, the result stays empty.
-            string retrieverMachineSid = string.Empty;
+            string machineSid = string.Empty;
 
             try
             {
@@ -55,9 +55,9 @@ namespace Dalnerix.SSO.Client.Utils
 
                 // Passing the machine name as the account name returns the SID of the machine
                 // account itself.
-                LookupAccountName(Environment.MachineName, Environment.MachineName, out retrieverMachineSid, out strDomainName, out accountType);
+                LookupAccountName(Environment.MachineName, Environment.MachineName, out machineSid, out strDomainName, out accountType);
                 _helperLog.DebugFormat("LookupAccountName( {0}, {1} ) MachineSid = {2}",
-                        Environment.MachineName, Environment.MachineName, retrieverMachineSid);
+                        Environment.MachineName, Environment.MachineName, machineSid);
             }
             catch (Exception ex)
             {
@@ -66,7 +66,7 @@ namespace Dalnerix.SSO.Client.Utils
 
             // Second attempt: find the member of the local Administrators group whose SID ends in
             // -500, then keep only its domain part.
-            if (string.IsNullOrEmpty(retrieverMachineSid))
+            if (string.IsNullOrEmpty(machineSid))
             {
                 // Look for the built-in Administrator (RID 500) among the members of the local Administrators group
                 try
@@ -77,7 +77,7 @@ namespace Dalnerix.SSO.Client.Utils
                     PrincipalCollection members = groupPrincipal.Members;
                     // First throws when no member matches, which sends control to the catch and
                     // leaves the value empty.
-                    retrieverMachineSid = members.First(p => Regex.IsMatch(p.Sid.ToString(), "[a-zA-Z0-9-]-500$", RegexOptions.IgnoreCase)).Sid.AccountDomainSid.ToString();
+                    machineSid = members.First(p => Regex.IsMatch(p.Sid.ToString(), "[a-zA-Z0-9-]-500$", RegexOptions.IgnoreCase)).Sid.AccountDomainSid.ToString();
                 }
                 catch (Exception ex)
                 {
@@ -87,7 +87,7 @@ namespace Dalnerix.SSO.Client.Utils
 
             // Third attempt, reached only when both earlier ones left the value empty; it also
             // depends on the built-in account still being named Administrator.
-            if (retrieverMachineSid.Length < 1)
+            if (machineSid.Length < 1)
             {
                 // Translate the local Administrator account name to its SID
                 string localAdminAccount = Environment.MachineName + @"\Administrator";
@@ -95,8 +95,8 @@ namespace Dalnerix.SSO.Client.Utils
                 {
                     // AccountDomainSid drops the final RID, so S-1-5-21-1-2-3-500 becomes
                     // S-1-5-21-1-2-3.
-                    retrieverMachineSid = GetAccountSid(localAdminAccount).AccountDomainSid.ToString();
-                    _helperLog.DebugFormat("GetAccountSid( {0} ) MachineSid = {1}", localAdminAccount, retrieverMachineSid);
+                    machineSid = GetAccountSid(localAdminAccount).AccountDomainSid.ToString();
+                    _helperLog.DebugFormat("GetAccountSid( {0} ) MachineSid = {1}", localAdminAccount, machineSid);
                 }
                 catch (Exception ex)
                 {
@@ -104,7 +104,7 @@ namespace Dalnerix.SSO.Client.Utils
                 }
             }
 
-            return retrieverMachineSid;
+            return machineSid;
         }
 
         /// <summary>
@@ -133,13 +133,13 @@ namespace Dalnerix.SSO.Client.Utils
             strDomainName = "";
             accountType = 0;
 
-            int SecurityIdentifierSize = 0;
+            int sidSize = 0;
             int referencedDomainNameSize = DOMAIN_SIZE;
 
             IntPtr pSID = IntPtr.Zero;
             // The first call passes a null buffer and a zero size so that Windows fails with
             // ERROR_INSUFFICIENT_BUFFER and reports the sizes it needs.
-            bool success = NativeMethods.LookupAccountName(strServer, strAccountName, pSID, ref SecurityIdentifierSize, null, ref referencedDomainNameSize, ref accountType) != 0;
+            bool success = NativeMethods.LookupAccountName(strServer, strAccountName, pSID, ref sidSize, null, ref referencedDomainNameSize, ref accountType) != 0;
 
             if (!success)
             {
@@ -153,14 +153,14 @@ namespace Dalnerix.SSO.Client.Utils
                     StringBuilder strReferencedDomainName = new StringBuilder(referencedDomainNameSize);
 
                     // The SID buffer is allocated using the size written back by the first call.
-                    pSID = Marshal.AllocHGlobal(SecurityIdentifierSize);
-                    success = NativeMethods.LookupAccountName(strServer, strAccountName, pSID, ref SecurityIdentifierSize, strReferencedDomainName, ref referencedDomainNameSize, ref accountType) != 0;
+                    pSID = Marshal.AllocHGlobal(sidSize);
+                    success = NativeMethods.LookupAccountName(strServer, strAccountName, pSID, ref sidSize, strReferencedDomainName, ref referencedDomainNameSize, ref accountType) != 0;
 
                     if (success)
                     {
-                        byte[] accountSIDinBytes = new byte[SecurityIdentifierSize];
+                        byte[] accountSIDinBytes = new byte[sidSize];
                         strDomainName = strReferencedDomainName.ToString();
-                        Marshal.Copy(pSID, accountSIDinBytes, 0, SecurityIdentifierSize);
+                        Marshal.Copy(pSID, accountSIDinBytes, 0, sidSize);
                         SecurityIdentifier sid = new SecurityIdentifier(accountSIDinBytes, 0);
                         accountSid = sid.ToString();
                     }

@@ -30,11 +30,11 @@ namespace Dalnerix.SSO.Client.Communication.Responses.SSO
                 var version = BitConverter.ToUInt16(bytes, 0);
                 // The version is read but decryption runs the same way for every value; Verify
                 // rejects any version other than 1.
-                var decrypt = CryptoUtils.Decrypt(bytes.Skip(2).ToArray(), certKeeper.CertCollection);
-                var alt = JsonConvert.DeserializeObject<AutoLogonToken>(Encoding.UTF8.GetString(decrypt));
+                var decrypted = CryptoUtils.Decrypt(bytes.Skip(2).ToArray(), certKeeper.CertCollection);
+                var token = JsonConvert.DeserializeObject<AutoLogonToken>(Encoding.UTF8.GetString(decrypted));
                 // The deserialized token has no version or packed value, so a new token is built
                 // with both.
-                return new AutoLogonToken(version, alt.Alt, alt.Credentials, alt.Salt, packedValue);
+                return new AutoLogonToken(version, token.Alt, token.Credentials, token.Salt, packedValue);
             }
         }
 
@@ -44,13 +44,13 @@ namespace Dalnerix.SSO.Client.Communication.Responses.SSO
             {
                 // Version and PackedValue are JsonIgnore, so only alt, credentials and salt are
                 // encrypted.
-                var Json = JsonConvert.SerializeObject(new AutoLogonToken(1, alt, credentials, salt));
-                var CryptedJson = CryptoUtils.Encrypt(Encoding.UTF8.GetBytes(Json), certKeeper.CertCollection);
+                var json = JsonConvert.SerializeObject(new AutoLogonToken(1, alt, credentials, salt));
+                var encryptedJson = CryptoUtils.Encrypt(Encoding.UTF8.GetBytes(json), certKeeper.CertCollection);
 
                 // The version prefix is written as 2 bytes in machine byte order, which is
                 // little-endian on .NET Framework.
-                CryptedJson = BitConverter.GetBytes((ushort)1).Concat(CryptedJson).ToArray();
-                return new AutoLogonToken(1, alt, credentials, salt, Convert.ToBase64String(CryptedJson));
+                encryptedJson = BitConverter.GetBytes((ushort)1).Concat(encryptedJson).ToArray();
+                return new AutoLogonToken(1, alt, credentials, salt, Convert.ToBase64String(encryptedJson));
             }
         }
 
