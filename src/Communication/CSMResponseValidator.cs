@@ -40,13 +40,13 @@ namespace Dalnerix.SSO.Client.Communication
                 // UserNotFound, SessionExpired and InvalidFormat get their own types.
                 switch (error.Code)
                 {
-                    case (CSMResponseCodes.UserNotFound):
+                    case CSMResponseCodes.UserNotFound:
                         throw new UserNotFoundException(errorResponse.Error.Message, errorResponse.Error);
-                    case (CSMResponseCodes.SessionExpired):
+                    case CSMResponseCodes.SessionExpired:
                         throw new SessionExpiredException(errorResponse.Error.Message);
-                    case (CSMResponseCodes.InvalidFormat):
+                    case CSMResponseCodes.InvalidFormat:
                         throw new InvalidAvatarException(errorResponse.Error.Message, errorResponse.Error);
-                    case (CSMResponseCodes.UnexpectedError):
+                    case CSMResponseCodes.UnexpectedError:
                         throw new CSMUnexpectedErrorException(errorResponse.Error.Message, errorResponse.Error);
                     default:
                         throw new CSMUnexpectedErrorException(errorResponse.Error.Message, errorResponse.Error);

@@ -195,20 +195,20 @@ namespace Dalnerix.SSO.Client.Communication
             // runs before these codes, so a 401 carrying code 17 is reported as unauthorized.
             switch (result.Code)
             {
-                case (0):
+                case SSOResponseCodes.SsoOk:
                     break;
-                case (2):
+                case SSOResponseCodes.UnauthorizedApp:
                     throw new UnauthorizedOperationException();
-                case (1):
+                case SSOResponseCodes.UnauthorizedLocation:
                     throw new UnauthorizedOperationException();
                 default:
                     if (result.ResponseCode == HttpStatusCode.Unauthorized)
                         throw new UnauthorizedOperationException();
-                    else if (result.Code == 17)
+                    else if (result.Code == SSOResponseCodes.AccountTemporaryBlocked)
                         throw new AccountTemporaryBlockedException();
-                    else if (result.Code == 12)
+                    else if (result.Code == SSOResponseCodes.UserNotFound)
                         throw new InvalidCredentialsException();
-                    else if (result.Code == 13)
+                    else if (result.Code == SSOResponseCodes.InvalidPassword)
                         throw new InvalidCredentialsException();
                     else
                         throw new SSOUnexpectedErrorException(

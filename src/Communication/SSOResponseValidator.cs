@@ -35,15 +35,15 @@ namespace Dalnerix.SSO.Client.Communication
                 // the same exceptions for the same codes. Change both together.
                 switch (errorResponse.Error.Code)
                 {
-                    case (1):
+                    case SSOResponseCodes.UnauthorizedLocation:
                         throw new UnauthorizedOperationException();
-                    case (2):
+                    case SSOResponseCodes.UnauthorizedApp:
                         throw new UnauthorizedOperationException();
-                    case (12):
+                    case SSOResponseCodes.UserNotFound:
                         throw new InvalidCredentialsException();
-                    case (13):
+                    case SSOResponseCodes.InvalidPassword:
                         throw new InvalidCredentialsException();
-                    case (17):
+                    case SSOResponseCodes.AccountTemporaryBlocked:
                         throw new AccountTemporaryBlockedException();
                     default:
                         throw new SSOUnexpectedErrorException(errorResponse.Error.Message, errorResponse.Error);
