@@ -1,7 +1,7 @@
 namespace Dalnerix.SSO.Client
 {
     /// <summary>
-    /// These paths repeat the literals in CSMRequestsFactory; change both together.
+    /// Paths of the CSM calls that CSMRequestsFactory builds, relative to the CSM base address.
     /// </summary>
     internal static class CSMPaths
     {

@@ -158,7 +158,7 @@ namespace Dalnerix.SSO.Client
                 {
                     HTTPInvocationSignature requestSignature = new HTTPInvocationSignature(
                                                                                 Method.Post,
-                                                                                new Uri(_addresses.SecuredBase, "secured/get-rid"),
+                                                                                new Uri(_addresses.SecuredBase, SSOPaths.GetRid),
                                                                                 new HTTPParameter("lang", _language, false));
 
                     SSOResponse response = HTTPConnector.RequestSSO(requestSignature, keeper.CertCollection);
@@ -204,7 +204,7 @@ namespace Dalnerix.SSO.Client
                 HTTPInvocationSignature requestSignature =
                     new HTTPInvocationSignature(
                             Method.Post,
-                            new Uri(_addresses.Base, "login"),
+                            new Uri(_addresses.Base, SSOPaths.Login),
                             new HTTPParameter("rid", initValue),
                             new HTTPParameter("e-mail", username, true),
                             new HTTPParameter("devId", WindowsPrincipalHelper.MachineSid),
@@ -329,7 +329,7 @@ namespace Dalnerix.SSO.Client
 
                 HTTPInvocationSignature requestSignature = new HTTPInvocationSignature(
                     Method.Post,
-                    new Uri(_addresses.Base, "logout"),
+                    new Uri(_addresses.Base, SSOPaths.Logout),
                     new HTTPParameter("tgt", sessionParameters.Tgt));
 
                 HTTPConnector.RequestSSO(requestSignature);
@@ -379,7 +379,7 @@ namespace Dalnerix.SSO.Client
             {
                 HTTPInvocationSignature requestSignature = new HTTPInvocationSignature(
                                                                                     Method.Post,
-                                                                                    new Uri(_addresses.PublicAuthBase, "get-gtw"),
+                                                                                    new Uri(_addresses.PublicAuthBase, SSOPaths.GotoWWW),
                                                                                     new HTTPParameter("rid", initValue),
                                                                                     new HTTPParameter("tgt", sessionParameters.Tgt),
                                                                                     new HTTPParameter("redirect_url", redirectUrl, true));
@@ -395,7 +395,7 @@ namespace Dalnerix.SSO.Client
             {
                 HTTPInvocationSignature requestSignature = new HTTPInvocationSignature(
                                                                                   Method.Post,
-                                                                                  new Uri(_addresses.PublicAuthBase, "fork-tgt"),
+                                                                                  new Uri(_addresses.PublicAuthBase, SSOPaths.ForkTgt),
                                                                                   new HTTPParameter("tgt", sessionParameters.Tgt),
                                                                                   new HTTPParameter("applicationTag", applicationTag));
 
@@ -415,7 +415,7 @@ namespace Dalnerix.SSO.Client
                 // RequestHTTP.
                 HTTPInvocationSignature requestSignature = new HTTPInvocationSignature(
                     Method.Post,
-                    new Uri(_addresses.PublicBase, "authenticate/attach-rid/"),
+                    new Uri(_addresses.PublicBase, SSOPaths.AttachRid),
                     "application/json",
                     new HTTPParameter("rid", rid),
                     new HTTPParameter("tgt", sessionParameters.Tgt)

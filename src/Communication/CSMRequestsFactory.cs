@@ -17,7 +17,7 @@ namespace Dalnerix.SSO.Client.Communication
         {
             // Needs no session; the returned rid is later sent together with the tgt on profile
             // and avatar calls.
-            return CreateRequest("/authenticate/rid", RestSharp.Method.GET);
+            return CreateRequest(CSMPaths.Rid, RestSharp.Method.GET);
         }
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace Dalnerix.SSO.Client.Communication
         public IRestRequest CreateGetProfileRequest(string tgt, string rid)
         {
             // The tgt and rid travel as query parameters, so they appear in the request URL.
-            return CreateRequest("/profile/", RestSharp.Method.GET).AddQueryParameter("tgt", tgt).AddQueryParameter("rid", rid);
+            return CreateRequest(CSMPaths.Profile, RestSharp.Method.GET).AddQueryParameter("tgt", tgt).AddQueryParameter("rid", rid);
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace Dalnerix.SSO.Client.Communication
         {
             // This path has no session parameters; the user is identified only by the hash in the
             // URL.
-            return CreateRequest("/avatar/{ssoHash}/{size}/", RestSharp.Method.GET)
+            return CreateRequest(CSMPaths.GetAvatar, RestSharp.Method.GET)
                 .AddUrlSegment("ssoHash", ssoHash)
                 .AddUrlSegment("size", avatarSize.ToString());
         }
@@ -48,7 +48,7 @@ namespace Dalnerix.SSO.Client.Communication
         {
             // The date is converted to UTC and written in RFC 1123 form ("r"), the format HTTP
             // requires, e.g. "Tue, 01 Jan 2019 10:00:00 GMT".
-            var request = CreateRequest("/avatar/{ssoHash}/{size}/", RestSharp.Method.GET);
+            var request = CreateRequest(CSMPaths.GetAvatar, RestSharp.Method.GET);
 
             return request
                 .AddUrlSegment("ssoHash", userHash)
@@ -63,7 +63,7 @@ namespace Dalnerix.SSO.Client.Communication
         {
             // The Content-Type header is set by hand on top of AlwaysMultipartFormData, which
             // makes RestSharp send the request as multipart even with a single part.
-            IRestRequest restRequest = CreateRequest("/avatar/", RestSharp.Method.POST)
+            IRestRequest restRequest = CreateRequest(CSMPaths.Avatar, RestSharp.Method.POST)
                 .AddQueryParameter("tgt", tgt)
                 .AddQueryParameter("rid", rid)
                 .AddHeader("Content-Type", "multipart/form-data");
@@ -79,7 +79,7 @@ namespace Dalnerix.SSO.Client.Communication
         /// </summary>
         public IRestRequest CreateDeleteAvatarRequest(string tgt, string rid)
         {
-            return CreateRequest("/avatar/", RestSharp.Method.DELETE).AddQueryParameter("tgt", tgt).AddQueryParameter("rid", rid);
+            return CreateRequest(CSMPaths.Avatar, RestSharp.Method.DELETE).AddQueryParameter("tgt", tgt).AddQueryParameter("rid", rid);
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Dalnerix.SSO.Client.Communication
 
             // The path has no leading slash, unlike the CSM paths, so it is resolved against the
             // SSO base URL.
-            return CreateRequest("pre-login-alt", RestSharp.Method.POST)
+            return CreateRequest(SSOPaths.PreLoginAlt, RestSharp.Method.POST)
               .AddParameter("application/json", serializeObject, ParameterType.RequestBody);
         }
 
@@ -54,7 +54,7 @@ namespace Dalnerix.SSO.Client.Communication
 
             var serializeObject = JsonConvert.SerializeObject(requestObject);
 
-            return CreateRequest("login-alt", RestSharp.Method.POST)
+            return CreateRequest(SSOPaths.LoginAlt, RestSharp.Method.POST)
               .AddParameter("application/json", serializeObject, ParameterType.RequestBody);
         }
     }
