@@ -1,7 +1,5 @@
-using System.Collections.Specialized;
+using System;
 using RestSharp;
-using DateTime = System.DateTime;
-using StringDictionary = System.Collections.Specialized.StringDictionary;
 
 namespace Dalnerix.SSO.Client.Communication
 {
@@ -48,9 +46,7 @@ namespace Dalnerix.SSO.Client.Communication
         {
             // The date is converted to UTC and written in RFC 1123 form ("r"), the format HTTP
             // requires, e.g. "Tue, 01 Jan 2019 10:00:00 GMT".
-            var request = CreateRequest(CSMPaths.GetAvatar, RestSharp.Method.GET);
-
-            return request
+            return CreateRequest(CSMPaths.GetAvatar, RestSharp.Method.GET)
                 .AddUrlSegment("ssoHash", userHash)
                 .AddUrlSegment("size", avatarSize.ToString())
                 .AddHeader("If-Modified-Since", lastModified.ToUniversalTime().ToString("r"));

@@ -145,7 +145,7 @@ namespace Dalnerix.SSO.Client.Communication
                       }
                     }
 
-                    string responseBody = System.Text.Encoding.UTF8.GetString(dataStream.ToArray());
+                    string responseBody = Encoding.UTF8.GetString(dataStream.ToArray());
                     _connectorLog.DebugFormat("RESP [ResponseBody = {0}]", responseBody);
 
                     return new HTTPResponse(responseCode, responseRedirectUrl, responseBody);

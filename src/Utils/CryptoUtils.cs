@@ -56,12 +56,10 @@ namespace Dalnerix.SSO.Client.Utils
             {
                 RSACryptoServiceProvider rsa = (RSACryptoServiceProvider)enumerator.Current.PrivateKey;
 
-                byte[] encrypted = null;
-
                 SymmetricAlgorithm algorithm = SymmetricAlgorithm.Create();
 
                 ICryptoTransform transform = algorithm.CreateEncryptor();
-                encrypted = transform.TransformFinalBlock(bufToEncrypt, 0, bufToEncrypt.Length);
+                byte[] encrypted = transform.TransformFinalBlock(bufToEncrypt, 0, bufToEncrypt.Length);
 
                 byte[] rgbKey = new RSAPKCS1KeyExchangeFormatter(rsa).CreateKeyExchange(algorithm.Key);
                 byte[] iv = algorithm.IV;
@@ -95,12 +93,10 @@ namespace Dalnerix.SSO.Client.Utils
                 byte[] encData = new byte[keySize];
                 Buffer.BlockCopy(bufToDecrypt, 0, encData, 0, encData.Length);
 
-                byte[] key = null;
-
                 SymmetricAlgorithm algorithm = SymmetricAlgorithm.Create();
 
                 RSAPKCS1KeyExchangeDeformatter deformatter = new RSAPKCS1KeyExchangeDeformatter(rsa);
-                key = deformatter.DecryptKeyExchange(encData);
+                byte[] key = deformatter.DecryptKeyExchange(encData);
 
                 // The IV length comes from the default algorithm, so both sides must resolve to
                 // the same algorithm.
@@ -108,11 +104,10 @@ namespace Dalnerix.SSO.Client.Utils
                 Buffer.BlockCopy(bufToDecrypt, encData.Length, iv, 0, iv.Length);
 
                 ICryptoTransform transform = algorithm.CreateDecryptor(key, iv);
-                byte[] result = transform.TransformFinalBlock(
+                bufToDecrypt = transform.TransformFinalBlock(
                     bufToDecrypt,
                     encData.Length + iv.Length,
                     bufToDecrypt.Length - (encData.Length + iv.Length));
-                bufToDecrypt = result;
             }
 
             return bufToDecrypt;

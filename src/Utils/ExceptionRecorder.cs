@@ -4,7 +4,7 @@ using Common.Logging;
 
 namespace Dalnerix.SSO.Client.Utils
 {
-    internal partial class ExceptionRecorder<GeneralClientExType, UnexpectedClientExType>
+    internal class ExceptionRecorder<GeneralClientExType, UnexpectedClientExType>
         where GeneralClientExType : ClientException
         where UnexpectedClientExType : ClientException, new()
     {
